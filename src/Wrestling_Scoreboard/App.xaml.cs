@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Wrestling_Scoreboard
+{
+    public partial class App : Application
+    {
+    }
+}
