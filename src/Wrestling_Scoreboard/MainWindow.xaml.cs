@@ -748,7 +748,7 @@ namespace Wrestling_Scoreboard
 
         private void TxtTime_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (txtTime.Text == "0:59")
+            if ((txtTime.Text == "0:59") && (txtTime.Background != Brushes.Yellow))
                 timerSensitive = true;
 
             foreach (Window window in Application.Current.Windows)
@@ -1449,13 +1449,13 @@ namespace Wrestling_Scoreboard
 
         private void BtnStart_Click(object sender, RoutedEventArgs e)
         {
-            if (txtTime.Text != "00.0") StartTimer();
+            StartTimer();
         }
 
 
         private void StartTimer()
         {
-            mmTimer.Start();
+            if (txtTime.Text != "00.0") mmTimer.Start();
         }
 
         private void BtnPause_Click(object sender, RoutedEventArgs e)
