@@ -1239,7 +1239,7 @@ namespace Wrestling_Scoreboard
             }
             catch
             {
-
+                MessageBox.Show("An Error Occured");
             }
         }
 
@@ -1361,7 +1361,7 @@ namespace Wrestling_Scoreboard
             }
             catch
             {
-
+                MessageBox.Show("An Error Occured");
             }
         }
         private void BtnDeleteListMatchDetail_Click(object sender, RoutedEventArgs e)
@@ -1455,7 +1455,7 @@ namespace Wrestling_Scoreboard
 
         private void StartTimer()
         {
-            if (txtTime.Text != "00.0") mmTimer.Start();
+            if ((txtTime.Text != "00.0") && (txtTime.Text != "0:00")) mmTimer.Start();
         }
 
         private void BtnPause_Click(object sender, RoutedEventArgs e)
