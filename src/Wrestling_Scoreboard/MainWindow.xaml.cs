@@ -1638,7 +1638,7 @@ namespace Wrestling_Scoreboard
             catch { }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void BtnWebSite_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -1965,7 +1965,7 @@ namespace Wrestling_Scoreboard
         }
 
 
-        private void TxtTextField_2_LostFocus(object sender, RoutedEventArgs e)
+        private void TxtUpperText_LostFocus(object sender, RoutedEventArgs e)
         {
             isWritingToTextBox = false;
             IniFile ini = new IniFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Wrestling Scoreboard\settings.ini");
@@ -2297,16 +2297,16 @@ namespace Wrestling_Scoreboard
         public void SetTextWebRemote(string text)
         {
             this.Dispatcher.Invoke(() => {
-                txtText.Text = text;
+                txtWebRemoteRequest.Text = text;
                 webRemoteControl();
             });
         }
 
         private void webRemoteControl()
         {
-            if (txtText.Text.Contains(webRemoteKey))
+            if (txtWebRemoteRequest.Text.Contains(webRemoteKey))
             {
-                string myMessage = txtText.Text;
+                string myMessage = txtWebRemoteRequest.Text;
                 string myCommand = myMessage.Substring(myMessage.IndexOf(webRemoteKey) + 4, (myMessage.Length - myMessage.IndexOf(webRemoteKey) - 4));
 
                 if (myCommand == "mcs") StartTimer();
@@ -2385,8 +2385,8 @@ namespace Wrestling_Scoreboard
 
             var values = new Dictionary<string, string>
             {
-                {"domain",textBox2.Text},
-                { "a1", textBox27.Text },
+                {"domain",txtWebServiceId.Text},
+                { "a1", txtWebServiceMatch.Text },
                 { "a2", txtTime.Text },
                 { "a3", txtTeamA.Text },
                 { "a4", txtTeamB.Text },
@@ -2425,13 +2425,13 @@ namespace Wrestling_Scoreboard
         private void btnStartWEBService_Click(object sender, RoutedEventArgs e)
         {
             IniFile ini = new IniFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Wrestling Scoreboard\settings.ini");
-            textBox2.Text = ini.IniReadValue("Sets", "wsid");
-            if (textBox2.Text.Length < 4)
+            txtWebServiceId.Text = ini.IniReadValue("Sets", "wsid");
+            if (txtWebServiceId.Text.Length < 4)
             {
                 string wssidNew;
                 var random = new Random();
                 wssidNew = random.Next(0, 9).ToString() + random.Next(0, 9).ToString() + random.Next(0, 9).ToString() + random.Next(0, 9).ToString() + random.Next(0, 9).ToString() + random.Next(0, 9).ToString() + random.Next(0, 9).ToString() + random.Next(0, 9).ToString();
-                textBox2.Text = wssidNew;
+                txtWebServiceId.Text = wssidNew;
                 ini.IniWriteValue("Sets", "wsid", wssidNew);
             }
 
