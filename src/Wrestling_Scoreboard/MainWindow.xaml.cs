@@ -1111,7 +1111,7 @@ namespace Wrestling_Scoreboard
             }
         }
 
-        private void BtnResetColorA_Click(object sender, RoutedEventArgs e)
+        private void BtnResetLogoA_Click(object sender, RoutedEventArgs e)
         {
             BitmapImage _imageBitmap = new BitmapImage();
             _imageBitmap.BeginInit();
@@ -1128,7 +1128,7 @@ namespace Wrestling_Scoreboard
             }
         }
 
-        private void BtnResetColorB_Click(object sender, RoutedEventArgs e)
+        private void BtnResetLogoB_Click(object sender, RoutedEventArgs e)
         {
             BitmapImage _imageBitmap = new BitmapImage();
             _imageBitmap.BeginInit();
@@ -1894,7 +1894,7 @@ namespace Wrestling_Scoreboard
             }
         }
 
-        private void TxtInjuryA_TextChanged(object sender, TextChangedEventArgs e)
+        private void TxtInjury_TextChanged(object sender, TextChangedEventArgs e)
         {
             foreach (Window window in Application.Current.Windows)
             {
