@@ -333,7 +333,7 @@ namespace Wrestling_Scoreboard
             {
                 String strTemp = cboxInjuryTimeSec.SelectedValue.ToString();
                 if (cboxInjuryTimeSec.SelectedValue.ToString().Length == 1) strTemp = "0" + cboxInjuryTimeSec.SelectedValue.ToString();
-                DateTime d = DateTime.ParseExact(cboxInjuryTimeMin.SelectedValue.ToString() + ":" + strTemp, formatShort, provider);
+                DateTime.ParseExact(cboxInjuryTimeMin.SelectedValue.ToString() + ":" + strTemp, formatShort, provider);
                 txtInjuryA.Text = txtInjuryB.Text = injuryTime = cboxInjuryTimeMin.SelectedValue.ToString() + ":" + strTemp;
             } 
             catch
@@ -345,7 +345,7 @@ namespace Wrestling_Scoreboard
             {
                 String strTemp = cboxTimeoutSec.SelectedValue.ToString();
                 if (cboxTimeoutSec.SelectedValue.ToString().Length == 1) strTemp = "0" + cboxTimeoutSec.SelectedValue.ToString();
-                DateTime d = DateTime.ParseExact(cboxTimeoutMin.SelectedValue.ToString() + ":" + strTemp, formatShort, provider);
+                DateTime.ParseExact(cboxTimeoutMin.SelectedValue.ToString() + ":" + strTemp, formatShort, provider);
                 timeout = cboxTimeoutMin.SelectedValue.ToString() + ":" + strTemp;
             }
             catch { timeout = "1:00"; }
@@ -2278,9 +2278,7 @@ namespace Wrestling_Scoreboard
                     text = text.Replace("rightSidePlayer", WebUtility.HtmlEncode(txtPlayerB.Text));
                 });
 
-                string responseString = text;
-
-                byte[] buffer = Encoding.UTF8.GetBytes(responseString);
+                byte[] buffer = Encoding.UTF8.GetBytes(text);
 
                 HttpListenerResponse response = context.Response;
                 response.ContentType = "text/html";
